@@ -1,0 +1,8 @@
+namespace LineLib
+{
+    public enum ComType
+    {
+        Input,
+        Output
+    }
+}
