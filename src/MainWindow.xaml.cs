@@ -57,6 +57,7 @@ namespace Drag2
             Canvas.SetLeft(module, left);
             Canvas.SetTop(module, 10 + count * 100);
             module.thumb.DragDelta += thumb_DragDelta;
+            module.ContextMenu = (ContextMenu)Resources["moduleMenu"];
             canvas.Children.Add(module);
             List_ControlLine.Add(new ControlLine(module));
         }
@@ -137,6 +138,10 @@ namespace Drag2
             }
             cl.determineLine(com);
             cl.UpdateLineUI(com, canvas);
+            foreach (Line line in cl.GetComLine(com))
+            {
+                line.ContextMenu = (ContextMenu)Resources["lineMenu"];
+            }
         }
 
         private Point PortCentre(int id, int com)
@@ -187,9 +192,119 @@ namespace Drag2
                 Canvas.SetLeft(rec, points[i].X - 4);
                 Canvas.SetTop(rec, points[i].Y - 4);
                 Panel.SetZIndex(rec, 1);
+                rec.ContextMenu = (ContextMenu)Resources["recMenu"];
                 canvas.Children.Add(rec);
                 ListRec.Add(rec);
             }
+        }
+
+        //右键菜单所对应元素的Tag
+        private object MenuTag(object sender)
+        {
+            ContextMenu menu = sender as ContextMenu ?? (ContextMenu)((MenuItem)sender).Parent;
+            return ((FrameworkElement)menu.PlacementTarget).Tag;
+        }
+
+        private void lineMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            IDCOM idcom = (IDCOM)MenuTag(sender);
+            int type = List_ControlLine[idcom.Id].GetLineType(idcom.Com);
+            ContextMenu menu = (ContextMenu)sender;
+            ((MenuItem)menu.Items[0]).IsChecked = type == 1;
+            ((MenuItem)menu.Items[1]).IsChecked = type == 2;
+        }
+
+        private void ArrowLine_Click(object sender, RoutedEventArgs e)
+        {
+            IDCOM idcom = (IDCOM)MenuTag(sender);
+            List_ControlLine[idcom.Id].SetLineType(idcom.Com, 1, List_ControlLine);
+        }
+
+        private void StraightLine_Click(object sender, RoutedEventArgs e)
+        {
+            IDCOM idcom = (IDCOM)MenuTag(sender);
+            List_ControlLine[idcom.Id].SetLineType(idcom.Com, 2, List_ControlLine);
+        }
+
+        private void LineColour_Click(object sender, RoutedEventArgs e)
+        {
+            IDCOM idcom = (IDCOM)MenuTag(sender);
+            new ChangeColorWindow(canvas, List_ControlLine, idcom.Id, idcom.Com).ShowDialog();
+        }
+
+        private void DeleteLine_Click(object sender, RoutedEventArgs e)
+        {
+            IDCOM idcom = (IDCOM)MenuTag(sender);
+            DeleteLine(idcom.Id, idcom.Com);
+        }
+
+        //删除线，两端的端口都空出来
+        private void DeleteLine(int id, int com)
+        {
+            ControlLine cl = List_ControlLine[id];
+            int otherCom, otherId;
+            cl.GetConnectionInf(com, out otherCom, out otherId);
+            ControlLine other = List_ControlLine[otherId];
+            cl.ClearLine(com, canvas, ListRec, true);
+            cl.SetLineLock(com, false);
+            other.ClearLine(otherCom, canvas, ListRec, true);
+            other.SetLineLock(otherCom, false);
+        }
+
+        private void recMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            IDCOMPOINT point = (IDCOMPOINT)MenuTag(sender);
+            ((MenuItem)((ContextMenu)sender).Items[0]).IsChecked = List_ControlLine[point.Id].GetLockLine(point.Com);
+        }
+
+        private void Lock_Click(object sender, RoutedEventArgs e)
+        {
+            IDCOMPOINT point = (IDCOMPOINT)MenuTag(sender);
+            List_ControlLine[point.Id].SetLockLine(point.Com, true, List_ControlLine, point.Point, canvas);
+        }
+
+        private void Unlock_Click(object sender, RoutedEventArgs e)
+        {
+            IDCOMPOINT point = (IDCOMPOINT)MenuTag(sender);
+            ControlLine cl = List_ControlLine[point.Id];
+            int otherCom, otherId;
+            cl.GetConnectionInf(point.Com, out otherCom, out otherId);
+            cl.SetLineLock(point.Com, false);
+            List_ControlLine[otherId].SetLineLock(otherCom, false);
+        }
+
+        private void DeleteModule_Click(object sender, RoutedEventArgs e)
+        {
+            int id = (int)MenuTag(sender);
+            ControlLine cl = List_ControlLine[id];
+            for (int com = 0; com < cl.MaxCom; com++)
+            {
+                if (cl.isConnect(com))
+                {
+                    DeleteLine(id, com);
+                }
+            }
+            canvas.Children.Remove(cl.GetControl());
+            List_ControlLine.RemoveAt(id);
+            foreach (ControlLine c in List_ControlLine)
+            {
+                c.SubId(id);
+            }
+            foreach (ControlLine c in List_ControlLine)
+            {
+                for (int com = 0; com < c.MaxCom; com++)
+                {
+                    if (c.Count(com) > 0)
+                    {
+                        Route(c.Id, com);
+                    }
+                }
+            }
+        }
+
+        private void CanvasColour_Click(object sender, RoutedEventArgs e)
+        {
+            new ChangeColorWindow(canvas).ShowDialog();
         }
     }
 }
