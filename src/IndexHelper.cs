@@ -1,3 +1,5 @@
+using System.Runtime.CompilerServices;
+
 namespace Drag2
 {
     public class Indexer<T>
@@ -31,19 +33,21 @@ namespace Drag2
 
     public static class IndexHelper
     {
+        private static readonly ConditionalWeakTable<object, object> indexers = new ConditionalWeakTable<object, object>();
+
         public static Indexer<T> GetIndexer<T>(this T[,] indexedCollection)
         {
-            return new Indexer<T>(indexedCollection);
+            return (Indexer<T>)indexers.GetValue(indexedCollection, source => new Indexer<T>((T[,])source));
         }
 
         public static int GetInt1<T>(this T[,] indexedCollection)
         {
-            return new Indexer<T>(indexedCollection).Index;
+            return GetIndexer(indexedCollection).Index;
         }
         
         public static int GetInt2<T>(this T[,] indexedCollection)
         {
-            return new Indexer<T>(indexedCollection).Index2;
+            return GetIndexer(indexedCollection).Index2;
         }
     }
 }

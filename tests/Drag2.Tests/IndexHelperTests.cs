@@ -15,6 +15,8 @@ namespace Drag2.Tests
             Assert.Equal(7, array[2, 1]);
             Assert.Equal(2, indexer.Index);
             Assert.Equal(1, indexer.Index2);
+            Assert.Equal(2, array.GetInt1());
+            Assert.Equal(1, array.GetInt2());
         }
     }
 }
