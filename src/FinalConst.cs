@@ -5,10 +5,10 @@ namespace Drag2
     public class FinalConst
     {
         public static MainWindow.updateDo2 fdo2;
-        public const int MaAX_OUTPUT_Module = 6;
-        public const int MaAX_OUTPUT_Module_1 = 5;
-        public const int MaAX_INPUT_Module = 6;
-        public const int MaAX_INPUT_Module_1 = 5;
+        public const int MAX_OUTPUT_Module = 6;
+        public const int MAX_OUTPUT_Module_1 = 5;
+        public const int MAX_INPUT_Module = 6;
+        public const int MAX_INPUT_Module_1 = 5;
 
         public static int enter = 0;
         public static SolidColorBrush LineColor = new SolidColorBrush(Color.FromArgb(255, 100, 116, 153));

@@ -38,12 +38,12 @@ namespace Drag2
 
         private void AddOutput_Click(object sender, RoutedEventArgs e)
         {
-            AddModule(ComType.Output, FinalConst.MaAX_OUTPUT_Module, 40);
+            AddModule(ComType.Output, FinalConst.MAX_OUTPUT_Module, 40);
         }
 
         private void AddInput_Click(object sender, RoutedEventArgs e)
         {
-            AddModule(ComType.Input, FinalConst.MaAX_INPUT_Module, 500);
+            AddModule(ComType.Input, FinalConst.MAX_INPUT_Module, 500);
         }
 
         private void AddModule(ComType kind, int max, double left)
