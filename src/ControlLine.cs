@@ -168,10 +168,10 @@ namespace Drag2
                 canvas.isCgColor.Add(false);
             }
             canvas.listPoint.Add(ListPointPoint[com]);
-            if (Id > 5)
+            if (Id > FinalConst.MAX_OUTPUT_Module_1)
             {
-                canvas.list_int.Add(Id - 6);
-                canvas.moveId = Id - 6;
+                canvas.list_int.Add(Id - FinalConst.MAX_OUTPUT_Module);
+                canvas.moveId = Id - FinalConst.MAX_OUTPUT_Module;
             }
             else
             {
@@ -281,7 +281,7 @@ namespace Drag2
         {
             Line line = new Line();
             line.Stroke = Brushes.Transparent;
-            line.StrokeThickness = 6;
+            line.StrokeThickness = FinalConst.LineWidth;
             line.IsHitTestVisible = false;
             Panel.SetZIndex(line, 0);
             line.X1 = X1;
@@ -373,10 +373,10 @@ namespace Drag2
                 canvas.isCgColor.Add(false);
             }
             canvas.listPoint.Add(ListPointPoint[com]);
-            if (Id > 5)
+            if (Id > FinalConst.MAX_OUTPUT_Module_1)
             {
-                canvas.list_int.Add(Id - 6);
-                canvas.moveId = Id - 6;
+                canvas.list_int.Add(Id - FinalConst.MAX_OUTPUT_Module);
+                canvas.moveId = Id - FinalConst.MAX_OUTPUT_Module;
             }
             else
             {
