@@ -59,7 +59,7 @@ namespace Drag2
             //获取当前控件，就是多态线的其中一个面
             Controlx = ctl;
             //调用委托，获取该控件上的共同属性
-            FinalConst.fdo2(Controlx, out TypeControl, out MaxCom, out ControlType, out comType, out Id);
+            FinalConst.getControlInf(Controlx, out TypeControl, out MaxCom, out ControlType, out comType, out Id);
             //初始化各种数组空间
             IsClickCom = new bool[MaxCom];
             pointIsLock = new bool[MaxCom][];

@@ -4,7 +4,7 @@ namespace Drag2
 {
     public class FinalConst
     {
-        public static MainWindow.updateDo2 fdo2;
+        public static MainWindow.ControlInfGetter getControlInf;
         public const int MAX_OUTPUT_Module = 6;
         public const int MAX_OUTPUT_Module_1 = 5;
         public const int MAX_INPUT_Module = 6;

@@ -11,7 +11,7 @@ namespace Drag2
 {
     public partial class MainWindow : Window
     {
-        public delegate void updateDo2(Control ctl, out string TypeControl, out int MaxCom, out int ControlType,
+        public delegate void ControlInfGetter(Control ctl, out string TypeControl, out int MaxCom, out int ControlType,
             out ComType[] comType, out int Id);
 
         //控件的集合，索引即控件的Id
@@ -22,10 +22,10 @@ namespace Drag2
         public MainWindow()
         {
             InitializeComponent();
-            FinalConst.fdo2 = UpdateDo2;
+            FinalConst.getControlInf = GetControlInf;
         }
 
-        private void UpdateDo2(Control ctl, out string TypeControl, out int MaxCom, out int ControlType,
+        private void GetControlInf(Control ctl, out string TypeControl, out int MaxCom, out int ControlType,
             out ComType[] comType, out int Id)
         {
             ModuleControl module = (ModuleControl)ctl;
