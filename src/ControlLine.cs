@@ -142,7 +142,7 @@ namespace Drag2
             ListPoint[com].Clear();
             int index = canvas.listPoint.IndexOf(ListPointPoint[com]);
             canvas.listPoint.RemoveAt(index);
-            canvas.list_int.RemoveAt(index);
+            canvas.listColorIndex.RemoveAt(index);
             canvas.isCgColor.RemoveAt(index);
             canvas.listBrush.RemoveAt(index);
             ListPointPoint[com].Clear();
@@ -170,12 +170,12 @@ namespace Drag2
             canvas.listPoint.Add(ListPointPoint[com]);
             if (Id > FinalConst.MAX_OUTPUT_Module_1)
             {
-                canvas.list_int.Add(Id - FinalConst.MAX_OUTPUT_Module);
+                canvas.listColorIndex.Add(Id - FinalConst.MAX_OUTPUT_Module);
                 canvas.moveId = Id - FinalConst.MAX_OUTPUT_Module;
             }
             else
             {
-                canvas.list_int.Add(com);
+                canvas.listColorIndex.Add(com);
                 canvas.moveId = com;
             }
             canvas.InvalidateVisual();
@@ -318,7 +318,7 @@ namespace Drag2
             {
                 canvas.listPoint.RemoveAt(index);
                 canvas.listBrush.RemoveAt(index);
-                canvas.list_int.RemoveAt(index);
+                canvas.listColorIndex.RemoveAt(index);
                 canvas.isCgColor.RemoveAt(index);
                 ListPointPoint[com].Clear();
                 canvas.InvalidateVisual();
@@ -353,7 +353,7 @@ namespace Drag2
                 canvas.listPoint.RemoveAt(index);
                 canvas.listBrush.RemoveAt(index);
                 canvas.isCgColor.RemoveAt(index);
-                canvas.list_int.RemoveAt(index);
+                canvas.listColorIndex.RemoveAt(index);
                 ListPointPoint[com].Clear();
             }
             if (list_line[com].Count > 0)
@@ -375,12 +375,12 @@ namespace Drag2
             canvas.listPoint.Add(ListPointPoint[com]);
             if (Id > FinalConst.MAX_OUTPUT_Module_1)
             {
-                canvas.list_int.Add(Id - FinalConst.MAX_OUTPUT_Module);
+                canvas.listColorIndex.Add(Id - FinalConst.MAX_OUTPUT_Module);
                 canvas.moveId = Id - FinalConst.MAX_OUTPUT_Module;
             }
             else
             {
-                canvas.list_int.Add(com);
+                canvas.listColorIndex.Add(com);
                 canvas.moveId = com;
             }
             canvas.InvalidateVisual();

@@ -23,7 +23,7 @@ namespace Drag2
         };
 
         public List<bool> isCgColor = new List<bool>();
-        public List<int> list_int = new List<int>();
+        public List<int> listColorIndex = new List<int>();
         public int moveId = 0;
         private const double pointmar = 8;
         private const double rightangle = 10; //拐角
@@ -161,7 +161,7 @@ namespace Drag2
                 if (isCgColor[v]) pen = new Pen(listBrush[v], 1.5);
                 else
                 {
-                    int colorint = list_int[v];
+                    int colorint = listColorIndex[v];
                     if (colorint == moveId)
                     {
                         pen = new Pen(scb_Moveline, 1.5);
@@ -191,7 +191,7 @@ namespace Drag2
                         double p = System.Math.Abs(listPoint[v][i].Y - listPoint[v][i - 1].Y);
                         if (k < 20) squareRc = k / 2;
                         if (p < 20) squareRc = System.Math.Min(p / 2, squareRc);
-                        Moveline(v, i, flowLeftRight, pointmar, pathFigure, dc);
+                        AddHops(v, i, flowLeftRight, pointmar, pathFigure, dc);
                         SweepDirection sp;
                         if ((flowLeftRight == 1 && e == -1) || (flowLeftRight == -1 && e == 1))
                             sp = SweepDirection.Clockwise;
@@ -228,7 +228,7 @@ namespace Drag2
                     }
                 }
 
-                Moveline(v, listPoint[v].Count - 1, flowLeftRight, pointmar, pathFigure, dc);
+                AddHops(v, listPoint[v].Count - 1, flowLeftRight, pointmar, pathFigure, dc);
                 pathFigure.Segments.Add(new LineSegment(
                     new Point(listPoint[v][listPoint[v].Count - 1].X, listPoint[v][listPoint[v].Count - 1].Y), true));
 
@@ -237,12 +237,11 @@ namespace Drag2
             }
         }
 
-        private void Moveline(int k, int i, int hflow, double mar, PathFigure figure, DrawingContext dc)
+        private void AddHops(int k, int i, int hflow, double mar, PathFigure figure, DrawingContext dc)
         {
-            List<double> list_double = new List<double>();
+            List<double> listCrossY = new List<double>();
             for (int m = 0; m < listPoint.Count; m++)
             {
-                double X_Max = 0;
                 for (int g = 1; g < listPoint[m].Count; g++)
                 {
                     double i1 = listPoint[m][g].X;
@@ -258,57 +257,55 @@ namespace Drag2
                             if ((i1 > i2 && listPoint[k][i - 1].X < i1 && listPoint[k][i - 1].X > i2) ||
                                 (i1 <= i2 && listPoint[k][i - 1].X > i1 && listPoint[k][i - 1].X < i2))
                             {
-                                X_Max = listPoint[m][g].Y;
-                                list_double.Add(X_Max);
+                                listCrossY.Add(listPoint[m][g].Y);
                             }
                         }
                     }
                 }
             }
 
-            if (list_double.Count > 0)
+            if (listCrossY.Count > 0)
             {
                 if (hflow > 0)
-                    list_double.Sort();
+                    listCrossY.Sort();
                 else
-                    list_double.Sort((a, b) => b.CompareTo(a));
-                double squareRc = mar;
+                    listCrossY.Sort((a, b) => b.CompareTo(a));
                 SweepDirection sp = hflow > 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise;
                 figure.Segments.Add(
                     new LineSegment(
-                        new Point(listPoint[k][i].X, list_double[0] - hflow * mar),
+                        new Point(listPoint[k][i].X, listCrossY[0] - hflow * mar),
                         true));
 
-                figure.Segments.Add(new ArcSegment(new Point(listPoint[k][i].X + mar, list_double[0]),
+                figure.Segments.Add(new ArcSegment(new Point(listPoint[k][i].X + mar, listCrossY[0]),
                     new Size(mar, mar), 0, false, sp, true));
-                if (list_double.Count == 1)
-                    figure.Segments.Add(new ArcSegment(new Point(listPoint[k][i].X, list_double[0] + hflow * mar),
+                if (listCrossY.Count == 1)
+                    figure.Segments.Add(new ArcSegment(new Point(listPoint[k][i].X, listCrossY[0] + hflow * mar),
                         new Size(mar, mar), 0, false, sp, true));
 
-                for (int j = 1; j < list_double.Count; j++)
+                for (int j = 1; j < listCrossY.Count; j++)
                 {
-                    if (System.Math.Abs(list_double[j] - list_double[j - 1]) > 16)
+                    if (System.Math.Abs(listCrossY[j] - listCrossY[j - 1]) > 16)
                     {
                         figure.Segments.Add(new ArcSegment(
-                            new Point(listPoint[k][i].X, list_double[j - 1] + hflow * mar),
+                            new Point(listPoint[k][i].X, listCrossY[j - 1] + hflow * mar),
                             new Size(mar, mar), 0, false, sp, true));
                         figure.Segments.Add(new LineSegment(
-                            new Point(listPoint[k][i].X, list_double[j] - hflow * mar),
+                            new Point(listPoint[k][i].X, listCrossY[j] - hflow * mar),
                             true));
-                        figure.Segments.Add(new ArcSegment(new Point(listPoint[k][i].X + mar, list_double[j]),
+                        figure.Segments.Add(new ArcSegment(new Point(listPoint[k][i].X + mar, listCrossY[j]),
                             new Size(mar, mar), 0, false, sp, true));
-                        if (j == list_double.Count - 1)
+                        if (j == listCrossY.Count - 1)
                             figure.Segments.Add(new ArcSegment(
-                                new Point(listPoint[k][i].X, list_double[j] + hflow * mar),
+                                new Point(listPoint[k][i].X, listCrossY[j] + hflow * mar),
                                 new Size(mar, mar), 0, false, sp, true));
                     }
                     else
                     {
-                        figure.Segments.Add(new LineSegment(new Point(listPoint[k][i].X + mar, list_double[j]), true));
+                        figure.Segments.Add(new LineSegment(new Point(listPoint[k][i].X + mar, listCrossY[j]), true));
 
-                        if (j == list_double.Count - 1)
+                        if (j == listCrossY.Count - 1)
                             figure.Segments.Add(new ArcSegment(
-                                new Point(listPoint[k][i].X, list_double[j] + hflow * mar),
+                                new Point(listPoint[k][i].X, listCrossY[j] + hflow * mar),
                                 new Size(mar, mar), 0, false, sp, true));
                     }
                 }
